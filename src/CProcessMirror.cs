@@ -243,7 +243,7 @@ namespace LANTAVIA.Libraries.ProcessModel
 						if (block != null)
 						{
 							bool nOk = false;
-							if (regType == CProcessBlock.eRegType.rtAspect)
+							if (regType == CProcessBlock.eRegType.rtTag)
 							{
 								nOk = block.Register(names, trigger);
 							}
@@ -308,7 +308,7 @@ namespace LANTAVIA.Libraries.ProcessModel
 						if (block != null)
 						{
 							bool nOk = false;
-							if (regType == CProcessBlock.eRegType.rtAspect)
+							if (regType == CProcessBlock.eRegType.rtTag)
 							{
 								nOk = block.Deregister(names, trigger);
 							}

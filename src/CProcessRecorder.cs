@@ -95,8 +95,7 @@ namespace LANTAVIA.Libraries.ProcessModel
 			for (int i=pos; i<m_RecordList.Count; i++)
 			{
 				TRecordItem rec = (TRecordItem)m_RecordList[i];
-				// Trans ids are compared as references here, whereas GetValue uses IsEqual.
-				if (rec.transId == transId && rec.property == property) return i;
+				if (rec.transId.IsEqual(transId) && rec.property == property) return i;
 			}
 			return -1;
 		}
@@ -123,7 +122,7 @@ namespace LANTAVIA.Libraries.ProcessModel
 			{
 				TRecordItem rec = (TRecordItem)m_RecordList[i];
 				if (IsContained(rec.client, client) && 
-					rec.transId == transId && rec.property == property) return i;
+					rec.transId.IsEqual(transId) && rec.property == property) return i;
 			}
 			return -1;
 		}

@@ -12,6 +12,17 @@ namespace LANTAVIA.Libraries.ProcessModel
 		/// </summary>
 		public static readonly CProcessTagState Undefined = new CProcessTagState(new CBitmask(uint.MaxValue));
 
+		//--- Flags: each takes its bit position in the tag's own mask (CProcessTag.eState) ---
+		public enum eSignal { Changed = (int)CProcessTag.eState.ptCnsChanged }
+		public enum eError
+		{
+			Empty = (int)CProcessTag.eState.ptEmpty,
+			OutOfRange = (int)CProcessTag.eState.ptOutOfRange,
+			TypeViolation = (int)CProcessTag.eState.ptTypeViolated,
+			UndefinedState = (int)CProcessTag.eState.ptInvalidValue
+		}
+		public enum eProcessState { Acquired = (int)CProcessTag.eState.ptRegister }
+
 		//--- Private members ---------------------------------------------------------
 		private CBitmask m_State = null;
 		

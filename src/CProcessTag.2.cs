@@ -625,13 +625,13 @@ namespace LANTAVIA.Libraries.ProcessModel
         //
         internal virtual bool NotifyChange(CProcessOrder order)
         {
+            // activation mark for read order
+            m_State.Set((int)eState.ptRegister, !(m_CurRefs==0));
             // Untracked tags are never put into a read order.
             if (m_CurRefs == 0)
             {
                 return false;
             }
-            // activation mark for read order
-            m_State.Set((int)eState.ptRegister, !(m_CurRefs==0));
             return order.AddTag(this, false);
         }   // eo NotifyChange
         //

@@ -59,10 +59,5 @@ namespace LANTAVIA.Libraries.IpcNet
 		{
 			return StopASR();
 		}
-
-		public eState State
-		{
-			get { return ASRState; }
-		}
 	}
 }

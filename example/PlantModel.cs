@@ -154,7 +154,6 @@ namespace LANTAVIA.Libraries.ProcessModel.Example
 		}
 
 		public override int		TagCount	{get {return (m_Tags.Length);}}
-		public override CProcessTag.eMode GetTagMode (int index)	{return (GetTagDesc (index).TagMode);}
 		public override string	GetTagName (int index)		{return (m_Tags[index][1]);}
 		public override CProcessTagDesc	GetTagDesc (int index)	{return (new PlantTagDesc (m_Tags[index]));}
 

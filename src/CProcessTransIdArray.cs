@@ -27,11 +27,6 @@ namespace LANTAVIA.Libraries.ProcessModel
 			}
 		}
 
-		public int Count
-		{
-			get { return m_TransIds.Length; }
-		}
-
 		/// <summary>
 		/// The id with this mirror id, or the invalid id where there is none.
 		/// </summary>

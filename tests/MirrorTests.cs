@@ -92,7 +92,6 @@ namespace LANTAVIA.Libraries.ProcessModel.Tests
 				IProcessTransId max = mirror.ReadServerTransId();
 				Assert.Equal(max.MirrorId, mirror.MaxTransId.MirrorId);
 				CProcessTransIdArray array = mirror.TransIdArray;
-				Assert.Equal(max.MirrorId + 1, array.Count);
 				int highest = 0;
 				foreach (CProcessKey key in Keys)
 					for (int i = 0; i < Block(plant, key).Tags.Count; i++)

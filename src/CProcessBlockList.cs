@@ -35,8 +35,8 @@ namespace LANTAVIA.Libraries.ProcessModel
 
 		/// <summary>
 		/// Searches positions pos1 to pos2 minus one. An exact group match wins at once; otherwise
-		/// the last match whose group is empty is returned, else -1. Keys without id compare by
-		/// name only.
+		/// the first match whose group is empty is returned, else -1. Keys without id compare by
+		/// name only. Empty slots are skipped.
 		/// </summary>
 		protected int Find (int pos1, int pos2, CProcessKey key)
 		{
@@ -50,12 +50,12 @@ namespace LANTAVIA.Libraries.ProcessModel
 			{
 				CProcessBlock	block	= this[i];
 
-				if (withoutId ? (key.Name == block.Key.Name) : key.CompareNameId (block.Key))
+				if (block != null && (withoutId ? (key.Name == block.Key.Name) : key.CompareNameId (block.Key)))
 				{
 					string	group	= block.Key.Group;
 					if (key.Group == group)
 						return (i);
-					else if (group == string.Empty)
+					else if (group == string.Empty && lastPos == -1)
 						lastPos	= i;
 				}
 			}
@@ -94,7 +94,7 @@ namespace LANTAVIA.Libraries.ProcessModel
 		{
 			for (int i=0; i<Count; i++)
 			{
-				CProcessTag	tag	= this[i].GetTag (transId, compare);
+				CProcessTag	tag	= (this[i] == null) ? null : this[i].GetTag (transId, compare);
 
 				if (tag != null)
 					return (tag);
@@ -126,7 +126,7 @@ namespace LANTAVIA.Libraries.ProcessModel
 			for (int i=0; i<Count; i++)
 			{
 				CProcessBlock	block	= this[i];
-				if (acquired && !block.IsAcquired)
+				if (block == null || (acquired && !block.IsAcquired))
 					continue;
 
 				CProcessKey	key	= block.Key;
@@ -137,7 +137,7 @@ namespace LANTAVIA.Libraries.ProcessModel
 		}
 
 		/// <summary>
-		/// Blocks skipped as not acquired leave null entries in the array.
+		/// Blocks skipped as not acquired, and empty slots, leave null entries in the array.
 		/// </summary>
 		public string[] NameArray (bool acquired)
 		{
@@ -146,7 +146,7 @@ namespace LANTAVIA.Libraries.ProcessModel
 			for (int i=0; i<Count; i++)
 			{
 				CProcessBlock	block	= this[i];
-				if (acquired && !block.IsAcquired)
+				if (block == null || (acquired && !block.IsAcquired))
 					continue;
 
 				CProcessKey	key	= block.Key;
@@ -253,6 +253,8 @@ namespace LANTAVIA.Libraries.ProcessModel
 		{
 			for (int i=0; i<Count; i++)
 			{
+				if (this[i] == null)
+					continue;
 				CProcessKey	key		= this[i].Key;
 				string		type	= this[i].Type;
 				for (int pos=i+1; pos<Count;)

@@ -112,6 +112,8 @@ namespace LANTAVIA.Libraries.ProcessModel
             // Must be set before recursing so that a chain leading back here stops at the check
             // above.
             m_State.Set((int)eState.pdVisited);
+            // Cleared on entry, so a cycle error set by a deeper re-entry into this node stays.
+            m_Error = eError.pdeNoError;
 
             CProcessDepend resolved = this;
 
@@ -146,9 +148,6 @@ namespace LANTAVIA.Libraries.ProcessModel
                     }
                 }
 
-                // Cleared even when a deeper node failed. This node's own error reflects only
-                // whether an exception was thrown here.
-                m_Error = eError.pdeNoError;
                 if (dependTrace != null)
                 {
                     // Nodes are added after their dependencies, so the trace lists the deepest

@@ -686,7 +686,12 @@ namespace LANTAVIA.Libraries.ProcessModel
 
 			// check the read/write flag
 			if (IsReadProtect)
+			{
+				// The order is not read, so it goes back to the server here.
+				if (m_CyclicReadOrder != order)
+					m_Provider.ReleaseOrder(order);
 				return 0;
+			}
 
 			if (!ReadProcessOrder(order))
 			{
@@ -850,6 +855,7 @@ namespace LANTAVIA.Libraries.ProcessModel
 					// process up to all orders
 					order = m_Provider.GetPostedOrder();
 				}
+				nCount = nCtr;
 			}
 			catch(Exception ex)
 			{
@@ -937,7 +943,11 @@ namespace LANTAVIA.Libraries.ProcessModel
 			// cyclic order - start / stop server notification
 			if (order == m_CyclicReadOrder)
 			{
-				NotifyChange(order);
+				// The reference block list is rebuilt under the lock, as in Register.
+				lock(this)
+				{
+					NotifyChange(order);
+				}
 			}
 
 			// counted tags
@@ -1211,7 +1221,7 @@ namespace LANTAVIA.Libraries.ProcessModel
 			// get block
 			CProcessBlock block = m_Blocks.GetBlock(blockKey);
 			// get tag
-			CProcessTag tag = block.GetTag(tagName);
+			CProcessTag tag = (block == null) ? null : block.GetTag(tagName);
 
 			if (tag != null)
 			{
@@ -1244,7 +1254,7 @@ namespace LANTAVIA.Libraries.ProcessModel
 			// get block
 			CProcessBlock block = m_Blocks.GetBlock(blockKey);
 			// get tag
-			CProcessTag tag = block.GetTag(tagName);
+			CProcessTag tag = (block == null) ? null : block.GetTag(tagName);
 
 			if (tag != null)
 			{
@@ -1584,7 +1594,9 @@ namespace LANTAVIA.Libraries.ProcessModel
 					// synchronous write
 					order.ServerCallback = null;
 					nWritten = WriteOrder(order);
-					return nWritten;
+					// a failed write is released below
+					if (nWritten >= 0)
+						return nWritten;
 				}
 				// no writes at all
 				order.Done();
@@ -1593,9 +1605,9 @@ namespace LANTAVIA.Libraries.ProcessModel
 			{
 				CTraceLog.TraceErrorExceptionCC(this.EventLog, ex);
 			}
-			// error - release order
+			// nothing to write, or error - release order
 			m_Provider.ReleaseOrder(order);
-			return -1;
+			return (nWritten == 0) ? 0 : -1;
 		}
 
 
@@ -2083,7 +2095,7 @@ namespace LANTAVIA.Libraries.ProcessModel
 				if (read)
 				{
 					CTraceLog.TraceCC(this.EventLog, "Read actual values for each group from process");
-					nRet = (this.CyclicReadTags(false) != -1);
+					nRet &= (this.CyclicReadTags(false) != -1);
 				}
 			}
 			// Synchronize registers all tags only for this one write or read pass and releases

@@ -45,9 +45,8 @@ namespace LANTAVIA.Libraries.ProcessModel
 
 			for (int i=0; i<refSize; i++)
 			{
-				// FindObject compares by reference, so a source reference only matches if the
-				// clone is the same instance, which Clone normally is not.
-				int		pos	= FindObject (list.m_RefObjects[i]);
+				// The reference's position in the source gives the clone it refers to here.
+				int		pos	= list.FindObject (list.m_RefObjects[i]);
 
 				if (pos != -1)
 					AddRef (pos);
@@ -136,9 +135,7 @@ namespace LANTAVIA.Libraries.ProcessModel
 				return (false);
 
 			m_Objects[index] = prcObject;
-			// m_Count becomes the highest index set, not index plus one, so setting index 4 in an
-			// empty array gives a count of 4 and the new entry stays outside Count.
-			m_Count = Math.Max (m_Count, index);
+			m_Count = Math.Max (m_Count, index+1);
 
 			return (true);
 		}
@@ -257,8 +254,7 @@ namespace LANTAVIA.Libraries.ProcessModel
 		}
 
 		/// <summary>
-		/// count of zero means the whole source array; the bounds test uses the source Count, not
-		/// count. Example: Size 10, pos 8, source Count 3 fails even when count is 1.
+		/// count of zero means the whole source array; the replaced range must fit into Size.
 		/// </summary>
 		public bool Replace (CProcessObjectArray array, int pos, int count)
 		{
@@ -268,7 +264,7 @@ namespace LANTAVIA.Libraries.ProcessModel
 			if (count == 0)
 				return (true);
 
-			if (pos + array.Count > Size)
+			if (pos + count > Size)
 				return (false);
 
 			int i = 0;
@@ -335,7 +331,7 @@ namespace LANTAVIA.Libraries.ProcessModel
 		}
 
 		/// <summary>
-		/// Returns the first match by name; assumes no null entries below m_Count.
+		/// Returns the first match by name; null entries below m_Count are skipped.
 		/// </summary>
 		public virtual int Find (string name)
 		{
@@ -343,7 +339,7 @@ namespace LANTAVIA.Libraries.ProcessModel
 				return (-1);
 
 			for (int i=0; i<m_Count; i++)
-				if (name == m_Objects[i].Name)
+				if (m_Objects[i] != null && name == m_Objects[i].Name)
 					return (i);
 
 			return (-1);

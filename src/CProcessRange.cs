@@ -638,7 +638,7 @@ namespace LANTAVIA.Libraries.ProcessModel
 		}
 		public string ToString(int pos, string separator, string format)
 		{
-			if (Count == 0) return cEmptyString;
+			if (pos >= Count) return cEmptyString;
 		
 			CProcessValue min = GetMin(pos);
 			CProcessValue max = GetMax(pos);

@@ -222,7 +222,8 @@ namespace LANTAVIA.Libraries.ProcessModel
 					TRecordItem		rec1 = (TRecordItem)m_RecordList[pos1];
 					TRecordItem		rec2 = (TRecordItem)m_RecordList[pos2];
 						
-					order.RemoveTag(new CProcessTag(string.Empty, rec1.transId));
+					// The order shrinks, so the next entry moves to this index.
+					if (order.RemoveTag(new CProcessTag(string.Empty, rec1.transId))) i--;
 					rec2.prcValue = rec1.prcValue;
 					m_RecordList[pos2] = rec2;
 				}

@@ -262,9 +262,8 @@ namespace LANTAVIA.Libraries.ProcessModel
 				// Read-write is tested first, because ptmReadable would also hold when both bits
 				// are set.
 				if (IsReadWriteable) return eMode.ptmReadWrite;
-				// When neither bit is set the result is ptmWriteable, so ptmUndefined never comes
-				// back from this getter.
-				if (!IsReadable) return eMode.ptmWriteable;
+				// When neither bit is set the result is ptmUndefined.
+				if (!IsReadable) return IsWriteable ? eMode.ptmWriteable : eMode.ptmUndefined;
 				return eMode.ptmReadable;
 			}
 			set

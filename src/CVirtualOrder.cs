@@ -69,7 +69,8 @@ namespace LANTAVIA.Libraries.ProcessModel
 		
 		protected override bool AddTagValue ( CProcessTag tag, CProcessValue prcValue )
 		{
-			if ( !AddTag ( tag ) )
+			// A tag with an invalid id is not stored by AddTag, so there is no entry to set.
+			if ( !AddTag ( tag ) || !tag.IsValidTransId )
 				return false;
 			// Overwrites the value just stored by AddTag, so the entry keeps the passed value
 			// instead of the tag's own.

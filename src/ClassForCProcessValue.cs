@@ -103,13 +103,10 @@ namespace LANTAVIA.Libraries.ProcessModel {
             m_Value = new CProcessValue((long)val, TypeCode.Int32);
         }
 
-        /// <summary>
-        /// The value is tagged Int32 even though it is a long argument.
-        /// </summary>
         public CConstDepend(long val)
             : base()
         {
-            m_Value = new CProcessValue(val, TypeCode.Int32);
+            m_Value = new CProcessValue(val, TypeCode.Int64);
         }
 
         public CConstDepend(double val)

@@ -79,6 +79,7 @@ namespace LANTAVIA.Libraries.ProcessModel.Tests
 			Assert.Equal("[DD]P > L >< [DD]P", list);
 
 			Assert.True(prop.Value.IsEmpty);
+			Assert.False(prop.Resolve(null).IsValid);
 
 			// The visited marks are reset, so the chain works once the cycle is broken.
 			link.Next = new CConstDepend(3);

@@ -62,5 +62,24 @@ namespace LANTAVIA.Libraries.ProcessModel.Tests
 			Assert.Equal(0, plant.Mirror.RestoreRecorded("app.view"));
 			Assert.Equal(D(10), plant.Mirror.GetValueWait(speed));
 		}
+
+		[Fact]
+		public void ALaterClientTakesOverTheOlderValueOfASharedTag()
+		{
+			using Plant plant = new Plant();
+			CProcessTag speed = plant.Tag(M1, "Speed"), position = plant.Tag(PlantModel.Valve1, "Position");
+			plant.Mirror.StartRecording("app.a");
+			plant.Mirror.SetValueWait(speed, D(20));
+			plant.Mirror.SetValueWait(position, D(60));
+			plant.Mirror.StartRecording("app.b");
+			plant.Mirror.SetValueWait(speed, D(30));
+
+			Assert.Equal(1, plant.Mirror.RestoreRecorded("app.a"));
+			Assert.Equal(D(50), plant.Mirror.GetValueWait(position));
+			Assert.Equal(D(30), plant.Mirror.GetValueWait(speed));
+			Assert.Equal(0, plant.Mirror.RestoreRecorded("app.a"));
+			Assert.Equal(1, plant.Mirror.RestoreRecorded("app.b"));
+			Assert.Equal(D(10), plant.Mirror.GetValueWait(speed));
+		}
 	}
 }

@@ -185,5 +185,71 @@ namespace LANTAVIA.Libraries.ProcessModel.Tests
 			Assert.Equal("150", tag.Value.ToString());
 			Assert.True(tag.State.IsOutOfRange);
 		}
+
+		class UnknownModeDesc : Desc
+		{
+			public override string TagModeStr => "x";
+		}
+
+		[Fact]
+		public void AnUnknownModeIsNeitherReadableNorWriteable()
+		{
+			CProcessTag tag = new CProcessTag("T", TypeCode.Double);
+			tag.Init(new UnknownModeDesc());
+			Assert.Equal("?", tag.ModeString);
+			Assert.False(((CProcessTag)tag.Clone()).IsWriteable);
+		}
+
+		class Objects : CProcessObjectArray
+		{
+			public bool Set(int index, IProcessObject prcObject) => SetAt(index, prcObject);
+		}
+
+		[Fact]
+		public void ObjectArraysCopyReferencesAndCountWhatIsSet()
+		{
+			CProcessObjectArray list = new CProcessObjectArray();
+			list.Alloc(3, true);
+			list.Add(new CProcessTag("A", TypeCode.Int32));
+			list.Add(new CProcessTag("B", TypeCode.Int32));
+			list.AddRef(1);
+			Assert.Equal(1, list.Clone().RefCount);
+
+			Objects set = new Objects();
+			set.Alloc(3);
+			Assert.True(set.Set(1, new CProcessTag("C", TypeCode.Int32)));
+			Assert.Equal(2, set.Count);
+			Assert.Equal(1, set.Find("C"));
+
+			CProcessObjectArray one = new CProcessObjectArray();
+			one.Alloc(1);
+			one.Add(new CProcessTag("D", TypeCode.Int32));
+			Assert.False(list.Replace(one, 2, 2));
+			Assert.True(list.Replace(list.Clone(), 2, 1));
+			Assert.Equal(3, list.Count);
+		}
+
+		[Fact]
+		public void BlockListFindsByTypeAndSkipsEmptySlots()
+		{
+			PlantModel model = new PlantModel();
+			PlantBlock motor = new PlantBlock(), valve = new PlantBlock();
+			Assert.True(motor.Create(model, new CProcessKey("", "X", "1"), "Motor"));
+			Assert.True(valve.Create(model, new CProcessKey("", "X", "1"), "Valve"));
+			CProcessBlockList blocks = new CProcessBlockList();
+			blocks.Alloc(2);
+			blocks.Add(motor);
+			blocks.Add(valve);
+			CProcessKey key = new CProcessKey("G9", "X", "1");
+			Assert.Equal(0, blocks.Find(key, "Motor"));
+			Assert.Equal(1, blocks.Find(key, "Valve"));
+
+			CProcessBlockList fewer = new CProcessBlockList();
+			fewer.Alloc(1);
+			fewer.Add(valve);
+			Assert.True(blocks.Replace("", fewer));
+			Assert.Equal(-1, blocks.Find(key, "Motor"));
+			Assert.Same(valve, blocks.GetBlock(key));
+		}
 	}
 }

@@ -72,6 +72,9 @@ namespace LANTAVIA.Libraries.ProcessModel.Tests
 			Assert.False(plant.Mirror.ReadTagDirect(null, ref value));
 			Assert.False(plant.Mirror.WriteTagDirect(M1, "Nope", D(1)));
 			plant.Mirror.SetValueWait(M1, "Nope", D(1));
+			CProcessKey unknown = new CProcessKey("G1", "X9", "9");
+			Assert.True(plant.Mirror.GetValueWait(unknown, "Speed").IsEmpty);
+			plant.Mirror.SetValueWait(unknown, "Speed", D(1));
 		}
 	}
 }

@@ -68,6 +68,19 @@ namespace LANTAVIA.Libraries.ProcessModel.Tests
 		}
 
 		[Fact]
+		public void ATagWithoutIdLeavesTheOrdersValuesAlone()
+		{
+			using Plant plant = new Plant();
+			CProcessTag speed = plant.Tag(PlantModel.Motor1, "Speed");
+			CProcessOrder order = plant.Server.GetWriteOrder(null, false, null);
+			Assert.False(order.AddTagValue(new CProcessTag("X", TypeCode.Double), new CProcessValue(9.0, TypeCode.Double), false));
+			order.AddTagValue(speed, new CProcessValue(5.0, TypeCode.Double), false);
+			Assert.False(order.AddTagValue(new CProcessTag("X", TypeCode.Double), new CProcessValue(9.0, TypeCode.Double), false));
+			Assert.Equal(1, order.Count);
+			Assert.Equal(new CProcessValue(5.0, TypeCode.Double), order.ReadProcessValue(speed));
+		}
+
+		[Fact]
 		public void AcquisitionStateFollowsStopAndStartUnlessTheServerIsStopped()
 		{
 			using Plant plant = new Plant();

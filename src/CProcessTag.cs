@@ -106,7 +106,7 @@ namespace LANTAVIA.Libraries.ProcessModel
 			m_State.Set((int)eState.ptValueNotAssigned);
 			// read access only
 			Mode = eMode.ptmReadable;
-		}   // eo public CTag (name)
+		}   // eo public CProcessTag (name)
 		//
 		// 
 		public CProcessTag(string name, TypeCode type)
@@ -119,7 +119,7 @@ namespace LANTAVIA.Libraries.ProcessModel
 			m_State.Set((int)eState.ptValueNotAssigned);
 			// read access only
 			Mode = eMode.ptmReadable;
-		}   // eo public CTag (name, type)
+		}   // eo public CProcessTag (name, type)
 		//
 		//
 		public CProcessTag(string name, TypeCode type, IProcessMirrorGlobalData globalData)
@@ -134,7 +134,7 @@ namespace LANTAVIA.Libraries.ProcessModel
 			m_GlobalData = globalData;
 			// read access only
 			Mode = eMode.ptmReadable;
-		}   // eo public CTag (name, type, global)
+		}   // eo public CProcessTag (name, type, global)
 		//
 		//
 		public CProcessTag(string name, IProcessTransId transId)
@@ -145,7 +145,7 @@ namespace LANTAVIA.Libraries.ProcessModel
 			m_State.Set((int)eState.ptValueNotAssigned);
 			// read access only
 			Mode = eMode.ptmReadable;
-		}   // eo public CTag (name, transid)
+		}   // eo public CProcessTag (name, transid)
 		//
 		//
 		public CProcessTag(string name, TypeCode type, IProcessTransId transId)
@@ -158,13 +158,13 @@ namespace LANTAVIA.Libraries.ProcessModel
 			m_State.Set((int)eState.ptValueNotAssigned);
 			// read access only
 			Mode = eMode.ptmReadable;
-		}   // eo public CTag (name, type, transid)
+		}   // eo public CProcessTag (name, type, transid)
 
 		/// <summary>
 		/// The value and range are deep-copied, but global data is shared. State bits other than
 		/// access mode are not copied, and references, triggers and dependents start empty.
 		/// </summary>
-		public CProcessTag(CProcessTag tag)		// clone CTag
+		public CProcessTag(CProcessTag tag)		// clone CProcessTag
 		{
 			m_Name = tag.m_Name;
 			m_Text = tag.Text;
@@ -176,7 +176,7 @@ namespace LANTAVIA.Libraries.ProcessModel
 			m_Address = tag.m_Address;
 			m_TransId = tag.m_TransId;
 			m_GlobalData = tag.m_GlobalData;	// share general process mirror preferences
-		}	// eo public CTag (CTag)
+		}	// eo public CProcessTag (CProcessTag)
         //
         #endregion
         //
@@ -210,7 +210,7 @@ namespace LANTAVIA.Libraries.ProcessModel
 		//
 		private void CheckValueUnassigned()
 		{
-		}	// eo CheckUnassigned
+		}	// eo CheckValueUnassigned
 		//
         //
         #endregion
@@ -974,7 +974,7 @@ namespace LANTAVIA.Libraries.ProcessModel
 				//
 				return new CProcessTagState(m_State);
 			}
-		}	// eo TagState
+		}	// eo State
 		//
 		public bool AddControlDepend(CProcessDepend depend)
 		{

@@ -19,7 +19,7 @@ namespace LANTAVIA.Libraries.ProcessModel
 			// Registers itself with the tag on creation, so the tag must not be null and each
 			// instance is added once.
 			m_ProcessTag.AddControlDepend (this);
-		}	// eo CTagDepend ()
+		}	// eo CProcessTagDepend ()
 		//
 		//
 		// could return null if not subscribed yet
@@ -36,16 +36,16 @@ namespace LANTAVIA.Libraries.ProcessModel
 				m_Controled = new CProcessDependList ();
 			}
 			m_Controled.Add (depend);
-		}	// eo AddControledDepend
+		}	// eo AddControlDepend
 		//
-	}	// eo public class CTagDepend : CDepend
+	}	// eo public class CProcessTagDepend : CProcessDepend
 	//
 	//
 	public class CProcessValueDepend : CProcessTagDepend
 	{
 		public CProcessValueDepend (CProcessTag tag) : base (tag)
 		{
-		}	// eo CValueDepend
+		}	// eo CProcessValueDepend
 		//
 		protected override CProcessValue GetValue ()
 		{	// precondition of caller
@@ -55,7 +55,7 @@ namespace LANTAVIA.Libraries.ProcessModel
 		//
 		public override string Name
 		{ get { return string.Format ("[VALUE]{0} = {1}", m_ProcessTag.Name, m_ProcessTag.Value.ToString ()); } }
-	}	// eo public CValueDepend
+	}	// eo public CProcessValueDepend
 	//
 	//
 	public class CProcessRangeDepend : CProcessTagDepend
@@ -64,13 +64,13 @@ namespace LANTAVIA.Libraries.ProcessModel
 		//
 		public CProcessRangeDepend (CProcessTag tag) : base (tag)
 		{
-		}	// eo CRangeDepend ()
+		}	// eo CProcessRangeDepend ()
 		//
 		//
 		public CProcessRangeDepend (CProcessTag tag, string separator) : base (tag)
 		{
 			m_Separator = separator;
-		}	// eo CRangeDepend (<sep>)
+		}	// eo CProcessRangeDepend (<sep>)
 		//
 		protected override CProcessValue GetValue ()
 		{
@@ -80,9 +80,9 @@ namespace LANTAVIA.Libraries.ProcessModel
 			return new CProcessValue (range.ToString (m_Separator), TypeCode.String);
 		}	// eo GetValue
 		//
-		public CProcessRange Range { get { return m_ProcessTag.Range; } }	// eo public CRange Range
+		public CProcessRange Range { get { return m_ProcessTag.Range; } }	// eo public CProcessRange Range
 		//
-	}	// eo public class CRangeDepend
+	}	// eo public class CProcessRangeDepend
 	//
 	#endregion
 }	// eo namespace LANTAVIA.Libraries.ProcessModel

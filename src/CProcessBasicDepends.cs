@@ -100,7 +100,7 @@ namespace LANTAVIA.Libraries.ProcessModel {
         public CConstDepend(int val)
             : base()
         {
-            m_Value = new CProcessValue((long)val, TypeCode.Int32);
+            m_Value = new CProcessValue(val, TypeCode.Int32);
         }
 
         public CConstDepend(long val)

@@ -177,11 +177,11 @@ namespace LANTAVIA.Libraries.ProcessModel {
             {
                 for (int col = 0; col < this.ColCount; col++)
                 {
-                    CProcessDepend t = this.GetDepend(row, col);
+                    CProcessDepend cellDepend = this.GetDepend(row, col);
 
                     // Empty cells give the invalid singleton, whose base AddControlDepend does
                     // nothing.
-                    t.AddControlDepend(depend);
+                    cellDepend.AddControlDepend(depend);
                 }
             }
         } // End of Method: AddControlDepend

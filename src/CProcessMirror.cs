@@ -711,13 +711,13 @@ namespace LANTAVIA.Libraries.ProcessModel
 					else
 					{
 						// not ok, but done
-						bool nSus = order.IsAnyFailed || order.IsAnyCanceled;
+						bool suspended = order.IsAnyFailed || order.IsAnyCanceled;
 
 						// done
 						order.Done();
 
 						// no need for non 'normal' suspend state
-						if (!nSus)
+						if (!suspended)
 						{
 							CTraceLog.TraceErrorCC(this.EventLog, "A synchronous order was not read synchronously");
 							return -1;
@@ -752,13 +752,13 @@ namespace LANTAVIA.Libraries.ProcessModel
 					else
 					{
 						// not ok, but done
-						bool nSus = order.IsAnyFailed || order.IsAnyCanceled;
+						bool suspended = order.IsAnyFailed || order.IsAnyCanceled;
 
 						// done
 						order.Done();
 
 						// no need for non 'normal' suspend state
-						if (!nSus)
+						if (!suspended)
 						{
 							CTraceLog.TraceErrorCC(this.EventLog, "A synchronous order was not written synchronously");
 							return -1;

@@ -196,15 +196,15 @@ namespace LANTAVIA.Libraries.ProcessModel
 		{
 			// The range tolerance widens the bounds; without global data the shared fallback
 			// interval is used.
-			bool f = !m_Range.IsBetween(m_Value, RangeTolerance);
-			m_State.Set((int)eState.ptOutOfRange, f);
+			bool outOfRange = !m_Range.IsBetween(m_Value, RangeTolerance);
+			m_State.Set((int)eState.ptOutOfRange, outOfRange);
 		}	// eo CheckOutOfRange
 		//
 		//
 		private void CheckTypeViolated ()
 		{
-		    bool f = !(m_DataType == m_Value.DataType);
-		    m_State.Set((int)eState.ptTypeViolated, f);
+		    bool violated = !(m_DataType == m_Value.DataType);
+		    m_State.Set((int)eState.ptTypeViolated, violated);
 		}	// eo CheckTypeViolated ()
 		//
 		//
@@ -227,19 +227,19 @@ namespace LANTAVIA.Libraries.ProcessModel
 		    {
 		        return false;
 		    }
-		    bool f = (m_Value.SetConvertValue((object)startValue) == CVariantValue.eConvertValue.Failed);
-			if (f)
+		    bool failed = (m_Value.SetConvertValue((object)startValue) == CVariantValue.eConvertValue.Failed);
+			if (failed)
 			{
 				CTraceLog.TraceErrorCC(EventLog, "{0}: default value {1} could not be converted to data type {2}",
 					m_Name, startValue, m_Value.DataType);
 			}
 		    // A failed conversion marks the value unassigned; a successful one clears that mark.
-		    m_State.Set((int)eState.ptValueNotAssigned, f);
+		    m_State.Set((int)eState.ptValueNotAssigned, failed);
 		    // type violation indication
-		    bool t = (m_Value.DataType == m_DataType);
-		    m_State.Set((int)eState.ptTypeViolated, !t);
+		    bool typeMatches = (m_Value.DataType == m_DataType);
+		    m_State.Set((int)eState.ptTypeViolated, !typeMatches);
 		    //
-		    return !f;
+		    return !failed;
 		}	// eo SetStartValue
 		//
 		//
@@ -738,8 +738,8 @@ namespace LANTAVIA.Libraries.ProcessModel
         {
 			// A synchronous order forces writing past the access check, but not past the change
 			// check below unless the caller set forced.
-			bool f = order.IsSyncRegistered ? true : forced;
-			if (!(f || IsWriteable))
+			bool forceWrite = order.IsSyncRegistered ? true : forced;
+			if (!(forceWrite || IsWriteable))
 			{	// not permitted writing to readonly
 				return false;
 			}
@@ -753,8 +753,7 @@ namespace LANTAVIA.Libraries.ProcessModel
 			// The change moves from pending to written, so the next Read accepts the server value.
 			m_State.Reset((int)eState.ptCnsChanged);
 			m_State.Set((int)eState.ptCnsWritten);
-            bool written = order.AddTag(this, f);
-            return written;
+            return order.AddTag(this, forceWrite);
         }   // eo PickUpWrite
         //
         //
@@ -1040,7 +1039,7 @@ namespace LANTAVIA.Libraries.ProcessModel
 			string range = tagData.Range;
 			// The range is parsed with the tag's current data type, so Init(CProcessTagDesc) must
 			// run first.
-			ParseRange(range, "..");    // cfg follows rtb ".."
+			ParseRange(range, CProcessRange.cSeparator);    // cfg follows rtb ".."
 			// surely within range
 			if (m_Range.IsEmpty)
 			{

@@ -60,7 +60,7 @@ namespace LANTAVIA.Libraries.ProcessModel
 	//
 	public class CProcessRangeDepend : CProcessTagDepend
 	{
-		protected string m_Separator = "..";
+		protected string m_Separator = CProcessRange.cSeparator;
 		//
 		public CProcessRangeDepend (CProcessTag tag) : base (tag)
 		{

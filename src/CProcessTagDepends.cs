@@ -4,7 +4,7 @@ using LANTAVIA.Libraries.EventLog;
 
 namespace LANTAVIA.Libraries.ProcessModel
 {
-	#region CProcessTagDepend, constant, range Dependents internal names
+	#region CProcessTagDepend, value, range Dependents internal names
 	//
 	public class CProcessTagDepend : CProcessDepend
 	{

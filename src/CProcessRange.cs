@@ -77,10 +77,10 @@ namespace LANTAVIA.Libraries.ProcessModel
 			// The storage holds twice the range count, all minimums first and then all maximums.
 			// For count 3 the layout is min0,min1,min2,max0,max1,max2, so the maximum of range i
 			// sits at i + 3.
-			CProcessValue[] size = new CProcessValue[count * 2];
+			CProcessValue[] minMax = new CProcessValue[count * 2];
 
-			size.Initialize();
-			return size;
+			minMax.Initialize();
+			return minMax;
 		}
 
 		//----------------------------------------------------------------------------
@@ -149,19 +149,19 @@ namespace LANTAVIA.Libraries.ProcessModel
 			// zero.
 			if (valid == 0) { m_MinMax = null; return; }
 
-			CProcessValue[] size = Alloc(valid);
+			CProcessValue[] minMax = Alloc(valid);
 			int				j = 0;
 
 			for (i=0, j=0; i<count; i++)
 			{
 				if (!m_MinMax[i].IsEmpty && !m_MinMax[i+count].IsEmpty)
 				{
-					size[j] = m_MinMax[i];
-					size[j+valid] = m_MinMax[i+count];
+					minMax[j] = m_MinMax[i];
+					minMax[j+valid] = m_MinMax[i+count];
 					j++;
 				}
 			}
-			m_MinMax = size;
+			m_MinMax = minMax;
 		}
 
 		//----------------------------------------------------------------------------
